@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Page
+{
+    public Texture leftPage;
+    public Texture rightPage;
+}
