@@ -72,6 +72,7 @@ public class EndOfGame : MonoBehaviour
     StartCoroutine(Fade.FadeScreen(1f, 0.5f));
     typedWords = null;
     currentLetter = 0;
+    currentWriting++;
     yield return new WaitForSeconds(0.5f);
     motion++;
     transform.position = points[motion];

@@ -20,6 +20,7 @@ public class FadeGUI : MonoBehaviour {
     void Start ()
     {
         DoShadows();
+        ChangeAO();
         // Starts fully black and silent, then fades in screen and audio over one unit each.
         Fade.alphaVal = 1;
         AudioListener.volume = 0;
