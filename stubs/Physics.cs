@@ -71,7 +71,12 @@ namespace UnityEngine
         public Vector3 center;
         internal override Vector3 Size => new Vector3(radius * 2, height, radius * 2);
         internal override Vector3 Center => center;
-        public void Move(Vector3 motion) => transform.position += motion;
+        /// <summary>Moves with no collision, but not below the ground, a flat plane at y 0.</summary>
+        public void Move(Vector3 motion)
+        {
+            Vector3 p = transform.position + motion;
+            transform.position = new Vector3(p.x, Mathf.Max(p.y, 0), p.z);
+        }
     }
 
     public class Rigidbody : Component
