@@ -30,7 +30,11 @@ namespace UnityEngine
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && (bool)v;
         public float GetFloat(string name) => parameters.TryGetValue(name, out object v) ? (float)v : 0;
         public void SetFloat(string name, float value) => parameters[name] = value;
-        public void SetTrigger(string name) => Host.AnimationEvent(this, name);
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            Host.AnimationEvent(this, name);
+        }
 
         public void SetBool(string name, bool value)
         {

@@ -36,15 +36,23 @@ namespace UnityEngine
 
     public static class GUI
     {
-        public static GUISkin skin = new GUISkin();
+        static readonly GUISkin defaultSkin = new GUISkin();
+        static GUISkin current = defaultSkin;
+        /// <summary>Null sets the default skin back.</summary>
+        public static GUISkin skin { get => current; set => current = value ?? defaultSkin; }
         public static Color color = Color.white;
         public static int depth;
 
         internal static void Draw(string kind, Rect rect, string text, string style) =>
             Host.drawing.Add(new ScreenItem { kind = kind, rect = rect, text = text, style = style });
 
-        internal static bool Pressed(Rect rect) =>
-            Input.touches.Any(t => t.phase == TouchPhase.Began && rect.Contains(new Vector2(t.position.x, Screen.height - t.position.y)));
+        /// <summary>A touch that began in the rect this frame, and that no button took before.</summary>
+        internal static bool Pressed(Rect rect)
+        {
+            foreach (Touch t in Input.touches)
+                if (t.phase == TouchPhase.Began && rect.Contains(new Vector2(t.position.x, Screen.height - t.position.y)) && Input.used.Add(t.fingerId)) return true;
+            return false;
+        }
 
         public static void Box(Rect rect, string text) => Box(rect, text, skin.box);
         public static void Box(Rect rect, string text, GUIStyle style) => Draw("Box", rect, text, style.name);
@@ -153,6 +161,7 @@ namespace UnityEngine
         static Touch[] current = new Touch[0];
         static HashSet<KeyCode> keys = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> keysQueued = new HashSet<KeyCode>();
+        internal static HashSet<int> used = new HashSet<int>();
         static int frame;
 
         public static Touch[] touches => (Touch[])current.Clone();
@@ -180,6 +189,7 @@ namespace UnityEngine
         {
             current = new Touch[0];
             keys.Clear();
+            used.Clear();
             frame++;
         }
 
