@@ -492,6 +492,7 @@ public class JobTests
         Game.Load("Credits", () =>
         {
             tour = Scenes.Make("Credits Camera").AddComponent<EndOfGame>();
+            tour.skin = Scenes.Named<GUISkin>("Credits");
             tour.points = new[] { new Vector3(0, 0, 10), new Vector3(10, 0, 0), new Vector3(10, 0, 10) };
             tour.rotations = new Vector3[3];
             tour.writing = new[] { "First leg.", "Second leg." };
