@@ -145,7 +145,7 @@ namespace UnityEngine
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-    public enum KeyCode { None, Space, K, Escape, Return }
+    public enum KeyCode { None, Space, K }
 
     public struct Touch
     {

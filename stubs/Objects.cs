@@ -127,15 +127,13 @@ namespace UnityEngine
         internal bool realtime, stopped;
     }
 
-    public class YieldInstruction { }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : YieldInstruction
+    public class WaitForSecondsRealtime
     {
         internal float seconds;
         public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }

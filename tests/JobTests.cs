@@ -167,11 +167,20 @@ public class JobTests
         Assert.Equal(2, enemy.health);
         Assert.True(Game.Shows("Hit Marker"));
         Assert.Equal("29 / ∞", Game.Item("Thompson").text);
-        Host.Run(0.3f);
+
+        PlayerController pc = Game.Player;
+        pc.gunsThatCanBeUsed[8] = true;
+        Game.Tap("Down");
+        Game.Tap("firethrower");
         Game.Tap("Fire");
-        Assert.True(enemy.dead);
-        Assert.True(Game.Shows("Kill Marker"));
-        Assert.Equal(1, Objective.kills);
+        Assert.Equal("30 / ∞", Game.Item("firethrower").text);
+        Vector2 fire = Game.Item("Fire").rect.center;
+        Host.Touch(new Vector2(fire.x, Screen.height - fire.y), TouchPhase.Began, 3);
+        Host.Step(2);
+        Assert.True(pc.flaming && pc.flameEffect.isPlaying);
+        Host.Touch(new Vector2(fire.x, Screen.height - fire.y), TouchPhase.Ended, 3);
+        Host.Step(2);
+        Assert.False(pc.flameEffect.isPlaying);
     }
 
     [Fact]
@@ -381,6 +390,7 @@ public class JobTests
         enemy.health = 1;
         Game.Tap("Fire");
         Assert.Equal(1, Objective.kills);
+        Assert.True(Game.Shows("Kill Marker"));
         Assert.True(Game.ShowsText("+1 kill\n"));
         Assert.Equal("Untagged", enemy.tag);
         Assert.Null(enemy.GetComponent<Collider>());

@@ -69,12 +69,16 @@ public class RuleTests
         Assert.Equal("30 / ∞", Game.Item("Thompson").text);
         Assert.True(enemy.currentGun.currentAmmoInMag > 25);
 
-        Game.Tap("Down");
-        Game.Tap("Enfield");
-        Host.Step(1);
-        Game.Tap("Fire");
-        Host.Run(0.3f);
-        Assert.True(pc.anim.GetBool("CockGun"));
+        pc.gunsThatCanBeUsed[3] = pc.gunsThatCanBeUsed[4] = true;
+        foreach (string bolt in new[] { "Enfield", "KAR98", "type_2" })
+        {
+            Game.Tap("Down");
+            Game.Tap(bolt);
+            pc.anim.SetBool("CockGun", false);
+            Game.Tap("Fire");
+            Host.Run(0.3f);
+            Assert.True(pc.anim.GetBool("CockGun"), bolt);
+        }
     }
 
     [Fact]
