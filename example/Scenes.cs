@@ -73,7 +73,8 @@ public static class Scenes
         Make("Sun").AddComponent<Light>();
         Make("Ads").AddComponent<PlayRewardedAd>();
         Player();
-        Soldier("Enemy", "Enemy", "Player", new Vector3(0, 0, 20), 180);
+        // The enemy ahead holds its ground while the player is inside a third of its range.
+        Soldier("Enemy", "Enemy", "Player", new Vector3(0, 0, 20), 180).canMove = false;
         Soldier("Ally", "Ally", "Enemy", new Vector3(3, 0, 0), 0);
 
         Objective first = MakeObjective("First Objective", new Vector3(0, 1, 6), "Take the farmhouse ahead!");
@@ -207,7 +208,6 @@ public static class Scenes
         ai.grenadePoint = Make("Grenade Point", soldier.transform, new Vector3(0, 1.5f, 0.8f)).transform;
         ai.grenade = Projectile("Grenade", false);
         ai.possibleGuns = new[] { MakeGun(name + " Rifle", soldier.transform, new Vector3(0, 1.5f, 0.4f), Projectile("Bullet", true)) };
-        ai.possibleGuns[0].bulletDamage = 1;
         ai.possibleOtherGuns = new[] { Make(name + " Rifle", soldier.transform) };
         return ai;
     }
