@@ -87,7 +87,7 @@ namespace UnityEngine
         public Material material = new Material();
     }
 
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None, Hard }
 
     public class Light : Behaviour
     {

@@ -7,8 +7,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { UpperLeft, MiddleLeft, MiddleCenter, LowerRight }
+    public enum FontStyle { Normal, Bold }
 
     public class GUIStyleState
     {
@@ -143,7 +143,7 @@ namespace UnityEngine
         public static void RotateAroundPivot(float angle, Vector2 pivot) { }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public enum KeyCode { None, Space, K }
 
@@ -178,7 +178,7 @@ namespace UnityEngine
             foreach (var h in held.Where(h => !now.Any(t => t.fingerId == h.Key)))
                 now.Add(new Touch { fingerId = h.Key, position = h.Value, phase = TouchPhase.Stationary });
             foreach (Touch t in now)
-                if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) held.Remove(t.fingerId);
+                if (t.phase == TouchPhase.Ended) held.Remove(t.fingerId);
                 else held[t.fingerId] = t.position;
             current = now.ToArray();
             keys = keysQueued;
