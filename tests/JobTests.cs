@@ -200,6 +200,11 @@ public class JobTests
         Assert.Equal(30, cam.fieldOfView);
         Game.Tap("Zoom");
         Assert.Equal(45, cam.fieldOfView);
+        pc.gunsThatCanBeUsed[5] = true;
+        Game.Tap("Down");
+        Game.Tap("springfield");
+        Game.Tap("Zoom");
+        Assert.Equal(15, cam.fieldOfView);
     }
 
     [Fact]

@@ -127,6 +127,7 @@ public class RuleTests
         Assert.True(soldier.currentGun.currentAmmoInMag < 30);
 
         soldier = Fight(new Vector3(0, 0, 15), 180);
+        Game.Player.health = 100;
         Host.Run(6);
         Assert.False(soldier.canMove);
         Assert.Equal(soldier.transform.position, soldier.GetComponent<NavMeshAgent>().destination);
