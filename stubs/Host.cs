@@ -71,13 +71,12 @@ namespace UnityEngine
         /// <summary>Loads a scene at once, as the engine does when the game starts.</summary>
         public static void Load(string name)
         {
-            if (!scenes.TryGetValue(name, out Action build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded: it is not registered."); return; }
-            foreach (GameObject g in objects.ToList()) Kill(g);
-            invokes.Clear(); coroutines.Clear(); destroys.Clear(); animationEvents.Clear(); Physics.touching.Clear();
+            if (!Exists(name)) return;
+            ClearScene();
             sceneName = name;
             levelTime = 0;
             holding = true;
-            try { build(); } finally { holding = false; }
+            try { scenes[name](); } finally { holding = false; }
             foreach (GameObject g in objects.ToList())
                 if (g.activeInHierarchy)
                     foreach (Component c in g.components.ToList()) Wake(c);
@@ -90,13 +89,18 @@ namespace UnityEngine
             return false;
         }
 
+        static void ClearScene()
+        {
+            foreach (GameObject g in objects.ToList()) Kill(g);
+            invokes.Clear(); coroutines.Clear(); destroys.Clear(); animationEvents.Clear(); Physics.touching.Clear();
+        }
+
         internal static void RequestScene(string name) { if (Exists(name)) pendingScene = name; }
 
         /// <summary>Clears the world, time, input and saved settings; registered scenes stay.</summary>
         public static void Reset()
         {
-            foreach (GameObject g in objects.ToList()) Kill(g);
-            invokes.Clear(); coroutines.Clear(); destroys.Clear(); animationEvents.Clear(); Physics.touching.Clear();
+            ClearScene();
             time = realtime = levelTime = 0;
             sceneName = "";
             pendingScene = null;
