@@ -369,7 +369,7 @@ namespace UnityEngine
         {
             for (Type t = source.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || t.Assembly == typeof(Host).Assembly))
+                    if (!f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || t.Assembly == typeof(Host).Assembly))
                         f.SetValue(copy, Remap(f.GetValue(source), map));
             if (source is Behaviour b) ((Behaviour)copy).on = b.on;
         }

@@ -674,8 +674,8 @@ public class JobTests
         Host.Step(1);
         Assert.Empty(Object.FindObjectsOfType<AI>());
         Game.Tap("Fire");
-        Assert.Empty(Object.FindObjectsOfType<Entity>().Where(e => e.name == "Barrel"));
-        Assert.Single(Object.FindObjectsOfType<Transform>().Where(t => t.name == "Debris(Clone)"));
+        Assert.DoesNotContain(Object.FindObjectsOfType<Entity>(), e => e.name == "Barrel");
+        Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Debris(Clone)");
         Assert.Equal(1, Objective.kills);
         Host.Run(4);
         Assert.True(Game.ShowsText("20.0 ms (50 fps)"));
