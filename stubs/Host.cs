@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the engine's loop and the host's calls. Scenes are
 // code registered under a name; a frame runs Start, physics, Update, Invoke, coroutines, animation
-// events, OnGUI, destroys and a pending scene switch. The host registers scene builders, makes
+// events, destroys, OnGUI and a pending scene switch. The host registers scene builders, makes
 // assets, steps frames, queues touches, taps and keys, reads the screen (what OnGUI drew last
 // frame), sets animation events, seeds Random and sets the phone's installed packages.
 using System;
@@ -184,16 +184,17 @@ namespace UnityEngine
                 if (e.target && e.target.activeInHierarchy) e.target.SendMessage(e.method);
             }
 
-            drawing = new List<ScreenItem>();
-            foreach (MonoBehaviour b in Live())
-                if (Alive(b)) { GUILayout.BeginFrame(); Send(b, "OnGUI"); }
-            screen = drawing;
-
             foreach (var d in destroys.Where(d => d.at <= time + Epsilon).ToList())
             {
                 destroys.Remove(d);
                 Kill(d.obj);
             }
+
+            drawing = new List<ScreenItem>();
+            foreach (MonoBehaviour b in Live())
+                if (Alive(b)) { GUILayout.BeginFrame(); Send(b, "OnGUI"); }
+            screen = drawing;
+
             if (loading != null)
             {
                 if (loading.progress < 0.9f) loading.progress = loading.progress < 0.5f ? loading.progress + 0.3f : 0.9f;

@@ -152,15 +152,26 @@ public class RuleTests
             });
             return Game.Get<Objective>("First Objective");
         }
-        GameObject target = null;
-        Objective killAll = Variant(o => { o.killAllObjective = true; o.thingsToKill = new[] { target = Scenes.Make("Target") }; });
+        GameObject[] targets = null;
+        Objective killAll = Variant(o =>
+        {
+            o.killAllObjective = true;
+            o.thingsToKill = targets = new[] { Scenes.Make("Target"), Scenes.Make("Target") };
+            o.thingsToActivate = new[] { Scenes.Soldier("Counterattack", "Enemy", "Player", new Vector3(0, 0, 40), 180).gameObject };
+            o.thingsToActivate[0].SetActive(false);
+        });
         Host.Run(5);
-        Assert.True(killAll);
-        Object.Destroy(target);
+        Object.Destroy(targets[0]);
+        Host.Step(2);
+        Assert.False(Game.ShowsText("Take the farmhouse ahead!"));
+        Object.Destroy(targets[1]);
         Host.Step(2);
         Assert.True(Game.ShowsText("Take the farmhouse ahead!"));
-        Host.Run(4);
-        Assert.False(killAll);
+        Host.Run(3.9f);
+        while (killAll) Host.Step(1);
+        Assert.False(Game.ShowsText("Take the farmhouse ahead!"));
+        Host.Step(3);
+        Assert.True(Game.Get<AI>("Ally").inCombat);
 
         Objective tutorial = Variant(o => o.tutorial = true);
         Game.Player.transform.position = new Vector3(0, 0, 6);
