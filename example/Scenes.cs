@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.SceneManagement;
 using UnityStandardAssets.ImageEffects;
 
 /// <summary>
@@ -80,9 +81,33 @@ public static class Scenes
         Objective first = MakeObjective("First Objective", new Vector3(0, 1, 6), "Take the farmhouse ahead!");
         first.firstObjective = true;
         Objective last = MakeObjective("Last Objective", new Vector3(0, 1, 8), "Hold the bridge!");
-        last.lastObjective = true;
+        // The eighth mission is the last: it ends the game with the final cutscene, not a victory screen.
+        if (SceneManager.GetActiveScene().name == "Mission 8")
+        {
+            last.endOfGame = true;
+            last.finalCamera = FinalCutscene();
+        }
+        else
+        {
+            last.lastObjective = true;
+        }
         last.gameObject.SetActive(false);
         first.nextObjective = last.transform;
+    }
+
+    static GameObject FinalCutscene()
+    {
+        GameObject camera = Make("Final Camera");
+        camera.AddComponent<Camera>();
+        camera.AddComponent<AudioSource>().clip = Named<AudioClip>("Ending Theme");
+        FinalCamera final = camera.AddComponent<FinalCamera>();
+        final.skin = Named<GUISkin>("Ending");
+        final.endPoint = new Vector3(0, 30, -20);
+        final.endRotation = new Vector3(30, 0, 0);
+        final.writing = new[] { "It is over.", "We go home.", "The end." };
+        final.lastWord = new[] { "over.", "home.", "end." };
+        camera.SetActive(false);
+        return camera;
     }
 
     public static Objective MakeObjective(string name, Vector3 position, string words)

@@ -465,39 +465,33 @@ public class JobTests
     [Fact]
     public void Job19_EndOfGameFinalCamera()
     {
-        FinalCamera final = null;
-        Game.Load("Mission 8", () =>
-        {
-            Game.Quiet()();
-            Objective first = Game.Get<Objective>("First Objective");
-            first.endOfGame = true;
-            first.finalCamera = Scenes.Make("Final Camera");
-            first.finalCamera.AddComponent<AudioSource>();
-            final = first.finalCamera.AddComponent<FinalCamera>();
-            final.endPoint = new Vector3(0, 20, 0);
-            final.writing = final.lastWord = new[] { "One.", "Two.", "Three." };
-            first.finalCamera.SetActive(false);
-        });
+        Game.Load("Mission 8", Game.Quiet());
+        MainMenu.missionSelected = 7;
+        Objective first = Game.Get<Objective>("First Objective");
+        FinalCamera final = first.nextObjective.GetComponent<Objective>().finalCamera.GetComponent<FinalCamera>();
         PlayerController pc = Game.Player;
         Transform playerCamera = pc.cam.GetChild(0);
         pc.transform.position = new Vector3(0, 0, 6);
+        Host.Run(4.1f);
+        pc.transform.position = new Vector3(0, 0, 8);
         Host.Run(4);
         Host.Step(1);
         Assert.True(final.gameObject.activeSelf);
         Assert.InRange(Vector3.Distance(final.transform.position, playerCamera.position), 0, 0.1f);
         Assert.False(pc.cam.gameObject.activeSelf);
         Assert.False(pc.enabled || Game.Get<Pause>().enabled);
-        Host.Run(0.5f);
-        Assert.Equal("One.", final.typedWords);
+        Host.Run(1.5f);
+        Assert.Equal(final.writing[0], final.typedWords);
         Assert.True(final.GetComponent<AudioSource>().isPlaying);
         Assert.Equal(0.1f, pc.GetComponent<AudioSource>().volume);
-        Host.Run(10);
+        Host.Run(9);
         Assert.Equal(final.endPoint, final.transform.position);
-        Assert.Equal("Three.", final.typedWords);
+        Assert.Equal(final.writing[2], final.typedWords);
         Host.Run(5);
         Assert.Equal(1, Advertisement.shown);
-        Host.Run(1.5f);
+        Host.Run(2);
         Assert.Equal("Main Menu", SceneManager.GetActiveScene().name);
+        Assert.Equal(7, MainMenu.missionSelected);
     }
 
     [Fact]
