@@ -467,8 +467,7 @@ public class JobTests
     {
         Game.Load("Mission 8", Game.Quiet());
         MainMenu.missionSelected = 7;
-        Objective first = Game.Get<Objective>("First Objective");
-        FinalCamera final = first.nextObjective.GetComponent<Objective>().finalCamera.GetComponent<FinalCamera>();
+        FinalCamera final = Game.Get<Objective>("First Objective").nextObjective.GetComponent<Objective>().finalCamera.GetComponent<FinalCamera>();
         PlayerController pc = Game.Player;
         Transform playerCamera = pc.cam.GetChild(0);
         pc.transform.position = new Vector3(0, 0, 6);

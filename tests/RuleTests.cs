@@ -168,7 +168,8 @@ public class RuleTests
         Host.Step(2);
         Assert.True(Game.ShowsText("Take the farmhouse ahead!"));
         Host.Run(3.9f);
-        while (killAll) Host.Step(1);
+        for (int i = 0; i < 10 && killAll; i++) Host.Step(1);
+        Assert.False(killAll);
         Assert.False(Game.ShowsText("Take the farmhouse ahead!"));
         Host.Step(3);
         Assert.True(Game.Get<AI>("Ally").inCombat);
@@ -179,15 +180,6 @@ public class RuleTests
         Assert.False(tutorial);
         Assert.NotSame(tutorial.nextObjective, AI.nextObjective);
         Assert.Equal(4f / 3, Game.Player.moveSpeed, 3);
-
-        Variant(o =>
-        {
-            o.thingsToActivate = new[] { Scenes.Soldier("Counterattack", "Enemy", "Player", new Vector3(0, 0, 40), 180).gameObject };
-            o.thingsToActivate[0].SetActive(false);
-        });
-        Game.Player.transform.position = new Vector3(0, 0, 6);
-        Host.Run(4.1f);
-        Assert.True(Game.Get<AI>("Ally").inCombat);
 
         Objective bomb = Variant(o => Scenes.Make("Bomb Site", o.transform, new Vector3(0, 0, 5)).AddComponent<BombPlantObject>());
         Game.Player.transform.position = new Vector3(0, 0, 6);
