@@ -345,7 +345,8 @@ public class AI : Entity
             else
             {
                 // Defense soldiers pick a point within 5 units of startPos, then wait for SetMove.
-                Vector3 pointinNavMesh = startPos + new Vector3(Random.insideUnitCircle.x * 5, 0, Random.insideUnitCircle.y * 5);
+                Vector2 pointInCircle = Random.insideUnitCircle;
+                Vector3 pointinNavMesh = startPos + new Vector3(pointInCircle.x * 5, 0, pointInCircle.y * 5);
                 agent.SetDestination(pointinNavMesh);
                 canMove = false;
             }
@@ -379,7 +380,8 @@ public class AI : Entity
                 {
                     // When the target is visible, the soldier moves to a random point within 10
                     // units and then waits.
-                    Vector3 pointinNavMesh = transform.position + new Vector3(Random.insideUnitCircle.x * 10, 0, Random.insideUnitCircle.y * 10);
+                    Vector2 pointInCircle = Random.insideUnitCircle;
+                    Vector3 pointinNavMesh = transform.position + new Vector3(pointInCircle.x * 10, 0, pointInCircle.y * 10);
                     agent.SetDestination(pointinNavMesh);
                     canMove = false;
                 }

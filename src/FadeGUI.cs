@@ -9,9 +9,9 @@ public class FadeGUI : MonoBehaviour {
 
     AsyncOperation ao;
     /// <summary>
-    /// Set once when the object is created, so a later resolution change does not resize the bar.
+    /// Set once at Start, so a later resolution change does not resize the bar.
     /// </summary>
-    float loadBarLength = Screen.width / 1.5f;
+    float loadBarLength;
     float loadBarProg;
     public bool loading;
 
@@ -19,6 +19,7 @@ public class FadeGUI : MonoBehaviour {
 
     void Start ()
     {
+        loadBarLength = Screen.width / 1.5f;
         DoShadows();
         ChangeAO();
         // Starts fully black and silent, then fades in screen and audio over one unit each.
@@ -112,8 +113,8 @@ public class FadeGUI : MonoBehaviour {
         // Map box is two thirds of screen width, height kept at width divided by 1.7287933.
         GUI.Box(new Rect(Screen.width / 6, Screen.height / 10, Screen.width / 1.5f, (Screen.width / 1.5f) / 1.7287933f), "", "Map");
         GUI.color = loadingCol;
-        GUI.Box(new Rect(Screen.width / 2 - (loadBarLength / 2), Screen.height / 1.25f, loadBarProg, Screen.height / 14), "", "LoadingFill");
         GUI.Box(new Rect(Screen.width / 2 - (loadBarLength / 2), Screen.height / 1.25f, loadBarLength, Screen.height / 14), "", "LoadingBackground");
+        GUI.Box(new Rect(Screen.width / 2 - (loadBarLength / 2), Screen.height / 1.25f, loadBarProg, Screen.height / 14), "", "LoadingFill");
     }
 
     public IEnumerator LoadLevelWithRealProgress(string scon)

@@ -74,10 +74,11 @@ public class Objective : MonoBehaviour
         GUI.skin = skin;
         GUI.depth = -1;
 
-        // Runs inside OnGUI, so the check happens every GUI event; !IsInvoking() blocks repeats
-        // while EndShow or EndObjective is pending.
-        if (killAllObjective && !IsInvoking() && killedAll())
+        // Runs inside OnGUI, so the check happens every GUI event; hasBeenHit lets it run once,
+        // also when a BombPlantObject child leaves nothing pending after EndShow.
+        if (killAllObjective && !hasBeenHit && !IsInvoking() && killedAll())
         {
+            hasBeenHit = true;
 
             foreach (GameObject j in GameObject.FindGameObjectsWithTag("Ally"))
             {

@@ -660,7 +660,7 @@ public class PlayerController : Entity
 				verticalVelocity = -8.4f;
 
 				motion = transform.rotation * new Vector3(sideSpeed, verticalVelocity, forwardSpeed);
-				motion *= (Mathf.Abs(xMovPercent) == 100 && Mathf.Abs(yMovePercent) == 100) ? 0.7f: 1;
+				motion *= (Mathf.Abs(xMovPercent) == 1 && Mathf.Abs(yMovePercent) == 1) ? 0.7f: 1;
 
 				anim.SetFloat("Forward", forwardSpeed);
 				anim.SetFloat("Side", sideSpeed);

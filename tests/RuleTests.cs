@@ -185,6 +185,15 @@ public class RuleTests
         Game.Player.transform.position = new Vector3(0, 0, 6);
         Host.Run(5);
         Assert.True(bomb);
+
+        Variant(o =>
+        {
+            o.killAllObjective = true;
+            o.thingsToKill = new GameObject[0];
+            Scenes.Make("Bomb Site", o.transform).AddComponent<BombPlantObject>();
+        });
+        Host.Run(3);
+        Assert.False(Game.ShowsText("Take the farmhouse ahead!"));
     }
 
     [Fact]
