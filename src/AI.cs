@@ -195,7 +195,7 @@ public class AI : Entity
 
     private void ThrowGrenade() {
 
-        Rigidbody grenadeBoom = Instantiate(grenade, grenadePoint.position, grenadePoint.rotation) as Rigidbody;
+        Rigidbody grenadeBoom = Instantiate(grenade, grenadePoint.position, grenadePoint.rotation);
         grenadeBoom.gameObject.layer = gameObject.layer;
         // Random force between 500 and 800 along the grenade point's forward; the grenade takes
         // this soldier's layer.
@@ -237,8 +237,7 @@ public class AI : Entity
     void LookAtTarget()
     {
         //Look at the target 
-        Vector3 pointTarget = new Vector3(attackTarget.position.x, attackTarget.position.y, attackTarget.position.z);
-        targetRotation = Quaternion.LookRotation(pointTarget - transform.position);
+        targetRotation = Quaternion.LookRotation(attackTarget.position - transform.position);
 
         transform.eulerAngles = Vector3.up * Mathf.MoveTowardsAngle(transform.eulerAngles.y, targetRotation.eulerAngles.y, turnSpeed * Time.deltaTime);
 

@@ -144,7 +144,7 @@ public class Gun : MonoBehaviour
                     firePoint.eulerAngles.x + bulletSpread),
                     Random.Range(firePoint.eulerAngles.y - bulletSpread,
                     firePoint.eulerAngles.y + bulletSpread),
-                    firePoint.eulerAngles.z)) as Rigidbody;
+                    firePoint.eulerAngles.z));
                 if (projectile.GetComponent<Bullet>())
                 {
                     projectile.GetComponent<Bullet>().damage = bulletDamage;

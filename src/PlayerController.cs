@@ -512,7 +512,7 @@ public class PlayerController : Entity
 	void ThrowGrenade()
 	{
 		// The grenade takes the player's layer and is launched along its own forward axis.
-		var cloneNade = (Rigidbody)Instantiate(grenade, grenadePoint.position, grenadePoint.rotation);
+		var cloneNade = Instantiate(grenade, grenadePoint.position, grenadePoint.rotation);
 		cloneNade.gameObject.layer = gameObject.layer;
 		cloneNade.AddForce(cloneNade.transform.forward * 700);
 		cloneNade.AddTorque(transform.right*4f*4f);
