@@ -216,13 +216,11 @@ public class AI : Entity
         {
             animator.SetBool("Crouched", true);
         }
-        // Names are crossed: "Side" gets the velocity along right and "Forward" the velocity along
-        // forward.
-        float fow = Vector3.Dot(transform.right, agent.velocity);
-        float side = Vector3.Dot(transform.forward, agent.velocity);
+        float side = Vector3.Dot(transform.right, agent.velocity);
+        float fow = Vector3.Dot(transform.forward, agent.velocity);
 
-        animator.SetFloat("Side", fow);
-        animator.SetFloat("Forward", side);
+        animator.SetFloat("Side", side);
+        animator.SetFloat("Forward", fow);
 
 
     }
@@ -461,12 +459,12 @@ public class AI : Entity
         }
     }
     /// <summary>
-    /// Cosine of the angle between boi's forward and the direction to tran: 1 dead ahead, 0 to the
-    /// side.
+    /// Cosine of the angle between boi's forward and the direction to targetPos: 1 dead ahead, 0 to
+    /// the side.
     /// </summary>
-    public float Direction(Vector3 tran, Transform boi)
+    public float Direction(Vector3 targetPos, Transform boi)
     {
-        return Vector3.Dot((tran - boi.position).normalized, boi.forward);
+        return Vector3.Dot((targetPos - boi.position).normalized, boi.forward);
     }
 
     /// <summary>

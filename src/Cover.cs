@@ -38,7 +38,7 @@ public class Cover : MonoBehaviour
     /// </summary>
     public Vector3 coverToTake(Transform hideFrom, AI aiTo)
     {
-        Vector3 shortestCoverPos = aiTo.transform.position;
+        Vector3 coverPos = aiTo.transform.position;
         //find a free cover position with a line of sight to hideFrom 
         for (int i = 0; i < coverPositions.Length; i++)
         {
@@ -51,12 +51,12 @@ public class Cover : MonoBehaviour
 
                     if (hit.transform.root == hideFrom)
                     {
-                        shortestCoverPos = coverPositions[i].position;
+                        coverPos = coverPositions[i].position;
                     }
 
                 }
             }
         }
-        return shortestCoverPos;
+        return coverPos;
     }
 }

@@ -22,10 +22,10 @@ public class DetailSetting : MonoBehaviour
 
   void Start()
   {
-    DoShit();
+    ApplyDetail();
   }
 
-  public void DoShit()
+  public void ApplyDetail()
   {
     // Start by making it so all are active.
     LOD123[0].SetActive(true);

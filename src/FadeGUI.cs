@@ -117,7 +117,7 @@ public class FadeGUI : MonoBehaviour {
         GUI.Box(new Rect(Screen.width / 2 - (loadBarLength / 2), Screen.height / 1.25f, loadBarProg, Screen.height / 14), "", "LoadingFill");
     }
 
-    public IEnumerator LoadLevelWithRealProgress(string scon)
+    public IEnumerator LoadLevelWithRealProgress(string levelName)
     {
         // A second call while loading returns at once.
         if (loading)
@@ -130,7 +130,7 @@ public class FadeGUI : MonoBehaviour {
             yield return new WaitForSeconds(0.25f);
 
             // now, asynchronously load in the level
-            ao = SceneManager.LoadSceneAsync(scon);
+            ao = SceneManager.LoadSceneAsync(levelName);
             // With activation held back, progress stops at 0.9, so the exact comparison below
             // fills the bar and lets the scene switch.
             ao.allowSceneActivation = false;

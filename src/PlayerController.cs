@@ -285,16 +285,16 @@ public class PlayerController : Entity
 								GUILayout.Label("", weapBois[i][j], GUILayout.Width(Screen.width/3), GUILayout.Height(Screen.width/3/4.855f));
 
 							// Looks up the gun index by name. If no name matches, it stays 0.
-							int guns = 0;
+							int gunIndex = 0;
 							for(int k = 0; k < possibleGuns.Length; k++)
 							{
 								if(possibleGuns[k].name == weapBois[i][j])
-									guns = k;
+									gunIndex = k;
 							}
 
 							if(!showingWeapon)
 							{
-								if(!gunsThatCanBeUsed[guns])
+								if(!gunsThatCanBeUsed[gunIndex])
 								{
 
 									weaponSkin.box.fontSize = Screen.height/30;
@@ -302,8 +302,8 @@ public class PlayerController : Entity
 									weaponSkin.button.fontSize = Screen.height/25;
 									if(GUI.Button(GUILayoutUtility.GetLastRect(), "WATCH AD TO UNLOCK"))
 									{
-										Debug.Log(guns);
-										curWeapNum = guns;
+										Debug.Log(gunIndex);
+										curWeapNum = gunIndex;
 										showingWeapon = true;
 									}
 								}
