@@ -139,7 +139,7 @@ public class Objective : MonoBehaviour
         int num = 2;
         // Each 2 deaths drops a grade: 0 to 2 is A, 3 to 4 is C, and so on; kills cancel out of
         // the comparison, and B and C share the same threshold, so B never shows.
-        if (kills - deaths < kills - 2)
+        if (kills - deaths < kills - num)
         {
             grade = "B";
         }
